@@ -24,7 +24,7 @@ namespace M_P_ROLERIGHT
             gridRoles.SetBounds(10, 10, 260, 310);
             gridRoles.ReadOnly = true;
             gridRoles.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            gridRoles.SelectionChanged += RoleChosen;
+            gridRoles.CellClick += RoleChosen;
             Controls.Add(gridRoles);
             txtRoleCode = AddField("Role code", 10, new TextBox());
             txtRoleName = AddField("Role name", 40, new TextBox());
