@@ -48,10 +48,7 @@ def parse_rpc(data):
 
 def call(name, params):
     args = {p[0][1:]: p[3] for p in params}
-    body = procs.get(name.lower())
-    if body is None:
-        raise sqlite3.OperationalError("Could not find stored procedure '%s'." % name)
-    out = b''
+    body, out = procs[name.lower()], b''
     setter = re.match(r'SET\s+@(\w+)\s*=\s*\((.*)\)\s*;?$', body, re.S | re.I)
     with lock:
         if setter:
