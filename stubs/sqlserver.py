@@ -65,7 +65,7 @@ def call(name, params):
                 out += done(0xFF, 0x11, len(rows), 0xC1)
             else:
                 out += done(0xFF, 0x11, cursor.rowcount)
-    for ordinal, (pname, status, info, value) in enumerate(params):
+    for ordinal, (pname, status, info, _) in enumerate(params):
         if status & 1:
             value = args[pname[1:]]
             out += b'\xac' + struct.pack('<H', ordinal) + ucs(pname) + b'\x01\0\0\0\0\0\0' + info
