@@ -87,9 +87,16 @@ namespace M_P_ROLERIGHT
         private void DeleteRole(object sender, EventArgs e)
         {
             RoleService mService = new RoleService();
-            if (mService.IsHaveRight(txtRoleCode.Text)) MessageBox.Show("The role still holds rights and was not deleted.");
-            else if (mService.DeleteByRoleCode(txtRoleCode.Text) == 0) MessageBox.Show("No role was deleted.");
-            LoadRoles();
+            try
+            {
+                if (mService.IsHaveRight(txtRoleCode.Text)) MessageBox.Show("The role still holds rights and was not deleted.");
+                else if (mService.DeleteByRoleCode(txtRoleCode.Text) == 0) MessageBox.Show("No role was deleted.");
+                LoadRoles();
+            }
+            catch (SqlException ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void SaveRight(object sender, EventArgs e)
@@ -107,7 +114,14 @@ namespace M_P_ROLERIGHT
 
         private void DeleteRight(object sender, EventArgs e)
         {
-            if (new RightService().DeleteRightByRoleAndRight(txtRoleCode.Text, txtRightCode.Text) == 0) MessageBox.Show("No right was deleted.");
+            try
+            {
+                if (new RightService().DeleteRightByRoleAndRight(txtRoleCode.Text, txtRightCode.Text) == 0) MessageBox.Show("No right was deleted.");
+            }
+            catch (SqlException ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
     }
 }

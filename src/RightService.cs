@@ -30,7 +30,7 @@ namespace M_P_ROLERIGHT
             int count = 0;
             try
             {
-                // Returns the affected row count, or 0 if the procedure throws; the connection is
+                // Returns the affected row count; an error reaches the caller. The connection is
                 // closed on both paths.
                 count = mCommand.ExecuteNonQuery();
                 con.Close();
@@ -39,6 +39,7 @@ namespace M_P_ROLERIGHT
             {
                 ex.ToString();
                 con.Close();
+                throw;
             }
             return count;
         }

@@ -32,16 +32,21 @@ namespace M_P_ROLERIGHT
             // Opens only when closed, so a connection already open from elsewhere is reused as is.
             if (con.State == ConnectionState.Closed) con.Open();
             mCommand.CommandType = CommandType.StoredProcedure;
-            // The reader is closed only on the normal path; an exception while reading leaves it
-            // open on the shared connection.
             mdr = mCommand.ExecuteReader();
-            while (mdr.Read())
+            try
             {
-                mList.Add(ToRole(mdr));
+                while (mdr.Read())
+                {
+                    mList.Add(ToRole(mdr));
+                }
             }
-            mdr.Close();
-            // Closes the shared connection after every listing, even if a caller had opened it.
-            con.Close();
+            finally
+            {
+                // Closes the reader and the shared connection after every listing, also when a
+                // row can't be read, even if a caller had opened the connection.
+                mdr.Close();
+                con.Close();
+            }
             return mList;
         }
 
@@ -98,12 +103,13 @@ namespace M_P_ROLERIGHT
             int count = 0;
             try
             {
-                 // Errors are swallowed and 0 is returned; the connection stays open either way.
+                 // Errors reach the caller; the connection stays open either way.
                  count = mCommand.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
                 ex.Message.ToString();
+                throw;
             }
             return count;
         }
@@ -129,8 +135,8 @@ namespace M_P_ROLERIGHT
             catch (Exception ex)
             {
                 ex.ToString();
+                throw;
             }
-            // If the procedure failed, result.Value is unset and parsing throws here instead.
             int  r = int.Parse(result.Value.ToString());
             if (r > 0)
             {
