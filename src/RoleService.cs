@@ -95,9 +95,9 @@ namespace M_P_ROLERIGHT
         public int DeleteByRoleCode(string roleCode)
         {
             con = MainForm.con;
-            SqlParameter mRightcode = new SqlParameter("roleCode", roleCode);
+            SqlParameter mRoleCode = new SqlParameter("roleCode", roleCode);
             SqlCommand mCommand = new SqlCommand("proc_DeleteRole", con);
-            mCommand.Parameters.Add(mRightcode);
+            mCommand.Parameters.Add(mRoleCode);
             if (con.State == ConnectionState.Closed) con.Open();
             mCommand.CommandType = CommandType.StoredProcedure;
             int count = 0;
