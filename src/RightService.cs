@@ -57,7 +57,7 @@ namespace M_P_ROLERIGHT
             SqlParameter mRightcode = new SqlParameter("rightCode", rightCode);
             SqlParameter mRightName = new SqlParameter("rightName", rightName);
             SqlParameter mPhysicsposition = new SqlParameter("physicsposition", physicsposition);
-            SqlParameter mMenuno = new SqlParameter("menuno", menuno); ;
+            SqlParameter mMenuno = new SqlParameter("menuno", menuno);
             SqlParameter mFatercode = new SqlParameter("fatercode", fatercode);
             SqlParameter mParameter = new SqlParameter("parameter", parameter);
 

@@ -88,7 +88,7 @@ namespace M_P_ROLERIGHT
             // Column 0 must be the role code and column 1 the name, both non-null strings, or
             // GetString throws.
             role.RoleCode = dr.GetString(0);
-            role.RoleName = dr.GetString(1); ;
+            role.RoleName = dr.GetString(1);
             return role;
         }
 
